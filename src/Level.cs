@@ -253,7 +253,8 @@ public class Level : MonoBehaviour
 			}
 		}
 		
-		if (currentMode == LevelMode.Planning)
+		// The click or key that changed the mode is not planned as well.
+		if (currentMode == LevelMode.Planning && !alreadyDidMouseInput)
 		{
 			UpdatePlanning();
 		}
