@@ -20,7 +20,8 @@ public static class Levels
 		{ "Player", "Enemy" },
 		{ "Player", "EnemyProjectile" },
 		{ "Fairy", "EnemyToFairy" },
-		{ "Enemy", "PlayerProjectile" }
+		{ "Enemy", "PlayerProjectile" },
+		{ "Enemy", "EnemyProjectile" }
 	};
 	
 	/// <summary>
