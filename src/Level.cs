@@ -258,7 +258,8 @@ public class Level : MonoBehaviour
 		{
 			UpdatePlanning();
 		}
-		else if (currentMode == LevelMode.Active)
+		// A level that restarted this frame advances nothing more.
+		else if (currentMode == LevelMode.Active && singleton == this)
 		{
 			AdvanceFrames(1, true);
 		}

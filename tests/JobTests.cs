@@ -209,7 +209,12 @@ public class JobTests : Game
 	public void RestartReloadsAtOnceWithAnEmptyPlan()
 	{
 		Level before = Level.singleton;
-		Run("click 300 80", "key R");
+		System.IO.TextWriter console = System.Console.Out;
+		System.IO.StringWriter output = new System.IO.StringWriter();
+		System.Console.SetOut(output);
+		Run("click 300 80", "key Space", "frames 5", "click 575 340");
+		System.Console.SetOut(console);
+		Assert.DoesNotContain("Exception", output.ToString());
 		Assert.NotEqual(before, Level.singleton);
 		Run("frames 1");
 		Assert.Empty(PlayerFairy.program);
