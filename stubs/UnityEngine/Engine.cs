@@ -143,11 +143,16 @@ namespace UnityEngine
 			root.transform.parent = null;
 			foreach (Transform node in root.transform.GetComponentsInChildren<Transform>())
 			{
-				node.gameObject.destroyed = true;
-				foreach (Component part in node.gameObject.components)
-					part.destroyed = true;
+				MarkDestroyed(node.gameObject);
 				objects.Remove(node.gameObject);
 			}
+		}
+		
+		static void MarkDestroyed(GameObject obj)
+		{
+			obj.destroyed = true;
+			foreach (Component component in obj.components)
+				component.destroyed = true;
 		}
 		
 		/// <summary>
@@ -156,11 +161,7 @@ namespace UnityEngine
 		static void Load()
 		{
 			foreach (GameObject obj in objects)
-			{
-				obj.destroyed = true;
-				foreach (Component component in obj.components)
-					component.destroyed = true;
-			}
+				MarkDestroyed(obj);
 			objects.Clear();
 			doomed.Clear();
 			touching.Clear();
@@ -195,10 +196,7 @@ namespace UnityEngine
 			root.localRotation = rotation;
 			
 			foreach (GameObject obj in made)
-			{
-				foreach (MonoBehaviour behaviour in obj.components.OfType<MonoBehaviour>().ToArray())
-					Send(behaviour, "Awake");
-			}
+				SendAll(obj, "Awake");
 			return (Object)copies[original];
 		}
 		
@@ -282,10 +280,10 @@ namespace UnityEngine
 			SendAll(older.gameObject, name, newer);
 		}
 		
-		internal static void SendAll(GameObject obj, string name, object argument)
+		internal static void SendAll(GameObject obj, string name, params object[] arguments)
 		{
 			foreach (MonoBehaviour behaviour in obj.components.OfType<MonoBehaviour>().ToArray())
-				Send(behaviour, name, argument);
+				Send(behaviour, name, arguments);
 		}
 		
 		/// <summary>
