@@ -597,13 +597,16 @@ public class Level : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Basic when the program has no Transform.
+	/// Basic when the program has no Transform; with before set, only the instructions ahead of it
+	/// count.
 	/// </summary>
-	public FairyForm GetLastForm()
+	public FairyForm GetLastForm(FairyInstruction before = null)
 	{
 		FairyInstruction lastFormChange = null;
 		foreach (FairyInstruction instruction in PlayerFairy.program)
 		{
+			if (instruction == before)
+				break;
 			if (instruction.type == FairyInstructionType.Transform)
 			{
 				lastFormChange = instruction;
@@ -720,9 +723,7 @@ public class Level : MonoBehaviour
 					pathMarker.CreateSubPathMarkers();
 					foreach (SubPathDiagramMarker subMarker in pathMarker.subPathMarkers)
 					{
-						// This uses the form at the end of the whole program, not the form at this
-						// move, so every path gets drawn in the latest form.
-						subMarker.AdjustForForm(GetLastForm());
+						subMarker.AdjustForForm(GetLastForm(instruction));
 						diagramMarkers.Add(subMarker);
 					}
 				}
@@ -802,7 +803,7 @@ public class Level : MonoBehaviour
 		SetButtonEnabled(form5Button, canShield);
 		SetButtonEnabled(form6Button, canComet);
 		
-		SetButtonEnabled(startButton, true);
+		SetButtonEnabled(startButton, canStart);
 		SetButtonEnabled(previewButton, canPreview);
 		SetButtonEnabled(planButton, false);
 		SetButtonEnabled(restartButton, true);

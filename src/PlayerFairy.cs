@@ -60,9 +60,9 @@ public class FairyInstruction
 			Vector2 distance = (Vector2)this.parameter - previousPosition.Value;
 			float distanceTravel = distance.magnitude;
 			
-			// Uses the form at the end of the planned program, not the live form; a zero speed
-			// gives infinity.
-			return distanceTravel / PlayerFairy.MovementSpeedInForm(Level.singleton.GetLastForm());
+			// Uses the planned form at this move (at the program's end for a move not in it), not
+			// the live form; a zero speed gives infinity.
+			return distanceTravel / PlayerFairy.MovementSpeedInForm(Level.singleton.GetLastForm(this));
 		}
 		return 0;
 	}
@@ -459,7 +459,7 @@ public class PlayerFairy : Unit
 	
 	/// <summary>
 	/// Reads the live singleton, so it needs a PlayerFairy instance to exist; every form other than
-	/// Shield and Glow, Comet included, returns walkSpeed.
+	/// Shield, Glow and Comet returns walkSpeed.
 	/// </summary>
 	public static float MovementSpeedInForm(FairyForm form)
 	{
@@ -470,6 +470,10 @@ public class PlayerFairy : Unit
 		else if (form == FairyForm.Glow)
 		{
 			return singleton.brightWalkSpeed;
+		}
+		else if (form == FairyForm.Comet)
+		{
+			return singleton.cometWalkSpeed;
 		}
 		else
 		{

@@ -94,8 +94,8 @@ public class PlayerMechanic : Unit
 	}
 	
 	/// <summary>
-	/// Clears input and attack, grab and bounce timers before the base reset restores position,
-	/// life and owned projectiles; timeDead is left as it is.
+	/// Clears input and attack, grab, bounce and death timers before the base reset restores
+	/// position, life and owned projectiles.
 	/// </summary>
 	public override void Reset ()
 	{
@@ -106,6 +106,7 @@ public class PlayerMechanic : Unit
 		attackStartupLeft = 0.0f;
 		grabbing = false;
 		timeUntilAbleToBounceAgain = 0.0f;
+		timeDead = 0.0f;
 		
 		base.Reset ();
 	}
@@ -224,9 +225,8 @@ public class PlayerMechanic : Unit
 		{
 			MechFairyAnimator.Play("Jump");
 		}
-		
 		// running
-		if (grounded == true && velocity.x != 0.0f)
+		else if (grounded == true && velocity.x != 0.0f)
 		{
 			MechFairyAnimator.Play("Walk");
 		}

@@ -134,8 +134,9 @@ public class Projectile : Unit
 	}
 	
 	/// <summary>
-	/// Any collider touched ends the shot, except that player-targeting shots pass through enemies;
-	/// this runs on enter, stay and exit.
+	/// Any collider touched ends the shot, except that player-targeting shots pass through enemies
+	/// and shots without destroyOnTerrainCollision pass through terrain; this runs on enter, stay
+	/// and exit.
 	/// </summary>
 	void OnHitEvents (Collider other)
 	{
@@ -151,8 +152,8 @@ public class Projectile : Unit
 			other.GetComponent<Enemy>().TakeHit(this);
 		}
 		
-		// projectiles aimed at the player pass through enemies
-		if (hitsPlayer == true && other.GetComponent<Enemy>())
+		// projectiles aimed at the player pass through enemies, and some pass through terrain
+		if ((hitsPlayer == true && other.GetComponent<Enemy>()) || (destroyOnTerrainCollision == false && other.gameObject.layer == LayerMask.NameToLayer("Terrain")))
 		{
 			// do nothing
 		}

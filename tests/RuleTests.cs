@@ -8,17 +8,19 @@ using Xunit;
 public class RuleTests : Game
 {
 	[Fact]
-	public void TimeEstimatesFollowTheInstructionAndTheProgramsLastForm()
+	public void TimeEstimatesFollowTheInstructionAndTheFormItRunsIn()
 	{
 		FairyInstruction move = new FairyInstruction(FairyInstructionType.Move, new Vector2(3f, 0f), Vector2.zero);
 		Assert.Equal(2f, move.GetTimeEstimate());
 		PlayerFairy.program.AddLast(new FairyInstruction(FairyInstructionType.Transform, FairyForm.Shield));
 		Assert.Equal(4f, move.GetTimeEstimate());
+		PlayerFairy.program.AddFirst(move);
+		Assert.Equal(2f, move.GetTimeEstimate());
 		Assert.Equal(0f, new FairyInstruction(FairyInstructionType.Move, new Vector2(3f, 0f)).GetTimeEstimate());
 		Assert.Equal(1.5f, new FairyInstruction(FairyInstructionType.Wait, 1.5f).GetTimeEstimate());
 		Assert.Equal(0.25f, new FairyInstruction(FairyInstructionType.Transform, FairyForm.Glow).GetTimeEstimate());
 		FairyInstruction comet = new FairyInstruction(FairyInstructionType.Transform, FairyForm.Comet, null, Vector2.zero, new Vector2(3f, 0f));
-		Assert.Equal(2f, comet.GetTimeEstimate());
+		Assert.Equal(0.3f, comet.GetTimeEstimate());
 	}
 	
 	[Fact]
