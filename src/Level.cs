@@ -182,7 +182,8 @@ public class Level : MonoBehaviour
 		if (levelCompleted)
 		{
 			// This counts fixed frame steps rather than real time. With timeUntilNextLevel = 1.0
-			// and a 0.02 step, the level advances after 50 frames.
+			// and a 1/60 step, the level advances after 61 frames, as the float sum falls short
+			// of 1.0 at 60.
 			timeLevelCompleted += MechFairy.FrameTimestep;
 			if (timeLevelCompleted >= timeUntilNextLevel)
 			{
@@ -503,7 +504,8 @@ public class Level : MonoBehaviour
 				ConstructProgramDiagram(true);
 				LinkedListNode<FairyInstruction> node = program.Last;
 				// The estimated time becomes whole frames, and the cast drops any fraction. For
-				// example, 0.5 s at a 0.02 step gives 25 frames.
+				// example, 0.5 s at a 1/60 step gives 29 frames, as the float quotient falls just
+				// short of 30.
 				AdvanceFrames((int)(node.Value.GetTimeEstimate() / MechFairy.FrameTimestep), false);
 			}
 			else if (wasWaitIntensified)

@@ -41,7 +41,7 @@ public class LevelTransitionExit : MonoBehaviour
 			float movementDistance = 10.0f;
 			float movementRate = 24.0f;
 			// Moves by whole steps, so it can pass the target distance by up to one step. At 24
-			// units/s and a 0.02 step, each step is 0.48.
+			// units/s and a 1/60 step, each step is 0.4.
 			if (distanceCovered <= movementDistance)
 			{
 				transform.localPosition += new Vector3(-movementRate * MechFairy.FrameTimestep, 0.0f, 0.0f);
