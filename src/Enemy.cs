@@ -28,7 +28,6 @@ public class Enemy : Unit
 		//Lose health
 		if (source != null)
 		{
-			int oldHealth = health;
 			// Clamped at zero so extra damage cannot drive health negative.
 			health = Mathf.Clamp(health - source.damage, 0, maxHealth);
 		}

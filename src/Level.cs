@@ -467,17 +467,12 @@ public class Level : MonoBehaviour
 				{
 					if (MoveLocationValid(targetLocation, "EnemyToFairy"))
 					{
-						bool noEnemy = true;
+						PlayerFairy.program.AddLast(
+						new FairyInstruction(FairyInstructionType.Move, targetLocation, GetProgramEndLocation()));
 						
-						if(noEnemy)
-						{
-							PlayerFairy.program.AddLast(
-							new FairyInstruction(FairyInstructionType.Move, targetLocation, GetProgramEndLocation()));
-						
-							print ("Added Move instruction [" + targetLocation + "].");
-							programDiagramDirty = true;
-							wasInstructionAdded = true;
-						}
+						print ("Added Move instruction [" + targetLocation + "].");
+						programDiagramDirty = true;
+						wasInstructionAdded = true;
 					}
 					else
 					{

@@ -437,9 +437,6 @@ public class PlayerFairy : Unit
 	/// </summary>
 	public void Turn(bool faceRight, bool onlyIfAbleToTurn = false)
 	{
-		//If we are actually trying to turn...
-		bool changingFacingDirection = (facingRight != faceRight);
-		
 		//Check if we're allowed to turn
 		if (!onlyIfAbleToTurn || AbleToTurn())
 		{
