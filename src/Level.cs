@@ -530,8 +530,8 @@ public class Level : MonoBehaviour
 		Vector2 normalizedDir = dir.normalized;
 		float dist = dir.magnitude;
 		
-		int floorMask = 1 << LayerMask.NameToLayer(layerMaskName);
-		return (!Physics.Raycast(new Ray(origin, normalizedDir), dist, floorMask));
+		int layerMask = 1 << LayerMask.NameToLayer(layerMaskName);
+		return (!Physics.Raycast(new Ray(origin, normalizedDir), dist, layerMask));
 	}
 	
 	public Vector2 GetProgramEndLocation()

@@ -298,14 +298,13 @@ public class PlayerFairy : Unit
 			{
 				// Aim tilts upward on average: y ranges from -0.125 to 0.375 before normalising.
 				Vector3 shootRight = new Vector3(1f, ((-1f + UnityEngine.Random.value * 2) * 0.25f) + 0.125f, 0).normalized;
-				// TRANSFORM_TIME here is used only as a 0.25 horizontal muzzle offset.
-				Vector3 moveMouth = new Vector3(((-1f + UnityEngine.Random.value * 2) * 0.1f) + TRANSFORM_TIME, (-1f + UnityEngine.Random.value * 2) * 0.3f, 0);
+				Vector3 offsetRight = new Vector3(((-1f + UnityEngine.Random.value * 2) * 0.1f) + 0.25f, (-1f + UnityEngine.Random.value * 2) * 0.3f, 0);
 				
 				Vector3 shootLeft = new Vector3(-1f, ((-1f + UnityEngine.Random.value * 2) * 0.25f) + 0.125f, 0).normalized;
-				Vector3 moveMouth2 = new Vector3(((-1f + UnityEngine.Random.value * 2) * 0.1f) - TRANSFORM_TIME, (-1f + UnityEngine.Random.value * 2) * 0.3f, 0);
+				Vector3 offsetLeft = new Vector3(((-1f + UnityEngine.Random.value * 2) * 0.1f) - 0.25f, (-1f + UnityEngine.Random.value * 2) * 0.3f, 0);
 				
-				Shoot(prefabNormalProjectile, moveMouth, shootRight, 8f + UnityEngine.Random.value * 4f);
-				Shoot(prefabNormalProjectile, moveMouth2, shootLeft, 8f + UnityEngine.Random.value * 4f);
+				Shoot(prefabNormalProjectile, offsetRight, shootRight, 8f + UnityEngine.Random.value * 4f);
+				Shoot(prefabNormalProjectile, offsetLeft, shootLeft, 8f + UnityEngine.Random.value * 4f);
 				
 				Shaker.singleton.Shake(0.1f, 0.05f);
 				
@@ -320,15 +319,15 @@ public class PlayerFairy : Unit
 		}
 		
 		//Look for attacking/charging partilces
-		AttackingParticles[] particleses = transform.GetComponentsInChildren<AttackingParticles>();
-		foreach (AttackingParticles particles in particleses)
+		AttackingParticles[] attackingParticles = transform.GetComponentsInChildren<AttackingParticles>();
+		foreach (AttackingParticles particles in attackingParticles)
 		{
 			// Firing and charging particles are exclusive on the startup timer.
 			particles.GetComponent<ParticleSystem>().enableEmission = (currentForm == FairyForm.Exterminate && attackStartupLeft <= 0);
 		}
 		
-		ChargingParticles[] particlesesCharge = transform.GetComponentsInChildren<ChargingParticles>();
-		foreach (ChargingParticles particles in particlesesCharge)
+		ChargingParticles[] chargingParticles = transform.GetComponentsInChildren<ChargingParticles>();
+		foreach (ChargingParticles particles in chargingParticles)
 		{
 			particles.GetComponent<ParticleSystem>().enableEmission = (currentForm == FairyForm.Exterminate && attackStartupLeft > 0);
 		}

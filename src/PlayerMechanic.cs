@@ -219,31 +219,31 @@ public class PlayerMechanic : Unit
 		base.UpdateArt();
 		// The animator is looked up every frame and assumed present on this object; a missing one
 		// throws here.
-		tk2dSpriteAnimator MechFairyAnimator = GetComponent<tk2dSpriteAnimator>();
+		tk2dSpriteAnimator animator = GetComponent<tk2dSpriteAnimator>();
 		
 		if (alive == false)
 		{
-			MechFairyAnimator.Play("Jump");
+			animator.Play("Jump");
 		}
 		// running
 		else if (grounded == true && velocity.x != 0.0f)
 		{
-			MechFairyAnimator.Play("Walk");
+			animator.Play("Walk");
 		}
 		// idle on the ground
 		else if (grounded == true)
 		{
-			MechFairyAnimator.Play("Stand");
+			animator.Play("Stand");
 		}
 		// rising
 		else if (grounded == false && velocity.y > 0.0f)
 		{
-			MechFairyAnimator.Play("Jump");
+			animator.Play("Jump");
 		}
 		// falling
 		else
 		{
-			MechFairyAnimator.Play("Jump");
+			animator.Play("Jump");
 		}
 		
 		// While dead the sprite spins 720 degrees per second, so two full turns in the half second

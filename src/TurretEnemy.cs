@@ -50,13 +50,13 @@ public class TurretEnemy : Enemy
 		// fire a shot each time our attack timer expires
 		if (timeUntilAttack <= 0.0f)
 		{
-			Projectile prot = Shoot(prefabNormalProjectile, shotOffset, shotDirection, shotVelocity);
+			Projectile projectile = Shoot(prefabNormalProjectile, shotOffset, shotDirection, shotVelocity);
 			timeUntilAttack = timeBetweenAttacks;
 			
 			// Shoot returns null when no prefab is set; assigning the lifetime would then throw.
 			if (forceProjectileLifetime > 0.0f)
 			{
-				prot.lifeTime = forceProjectileLifetime;
+				projectile.lifeTime = forceProjectileLifetime;
 			}
 		}
 	}
