@@ -43,9 +43,9 @@ public class PlayerMechanic : Unit
 		singleton = this;
 		walkSpeed = 1.75f;
 		initialJumpSpeed = 5.0f;
-		attackDelayAmount = 0.033333335f;
+		attackDelayAmount = 1.0f / 30.0f;
 		attackRecoveryAmount = 0.25f;
-		attackStartupAmount = 0.6666667f;
+		attackStartupAmount = 20.0f / 30.0f;
 		bounceVelocity = 15.0f;
 		timeBetweenBounces = 0.25f;
 		base.Awake();
