@@ -616,7 +616,7 @@ public class Level : MonoBehaviour
 		}
 		else
 		{
-			return (FairyForm)(int)lastFormChange.parameter;
+			return (FairyForm)lastFormChange.parameter;
 		}
 	}
 	
@@ -654,11 +654,11 @@ public class Level : MonoBehaviour
 		bool isHit = Physics.Raycast(playerRay, out hitInfo, 20.0f, environmentMask);
 		if (isHit)
 		{
-			return (Vector2)(hitInfo.point);
+			return hitInfo.point;
 		}
 		else
 		{
-			return ((Vector2)startPosition + new Vector2(dir.x, 0.0f) * 100.0f);
+			return (startPosition + new Vector2(dir.x, 0.0f) * 100.0f);
 		}
 	}
 	
@@ -709,12 +709,12 @@ public class Level : MonoBehaviour
 				{
 					DiagramMarker moveMarker = (DiagramMarker)Instantiate(
 						moveDiagramMarker, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity);
-					moveMarker.transform.position = (Vector3)(
-						currentPosition + assetWorldOffset + moveAssetWorldOffset * index);
+					moveMarker.transform.position =
+						currentPosition + assetWorldOffset + moveAssetWorldOffset * index;
 					diagramMarkers.Add(moveMarker);
 					
 					PathDiagramMarker pathMarker = (PathDiagramMarker)Instantiate(
-						movePathDiagramMarker, (Vector3)(targetPosition + pathAssetWorldOffset), Quaternion.identity);
+						movePathDiagramMarker, targetPosition + pathAssetWorldOffset, Quaternion.identity);
 					diagramMarkers.Add(pathMarker);
 					pathMarker.oldPosition = currentPosition;
 					pathMarker.CreateSubPathMarkers();
@@ -735,8 +735,8 @@ public class Level : MonoBehaviour
 				{
 					DiagramMarker waitMarker = (DiagramMarker)Instantiate(
 						waitDiagramMarker, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity);
-					waitMarker.transform.position = (Vector3)(
-						currentPosition + assetWorldOffset + waitAssetWorldOffset * index);
+					waitMarker.transform.position =
+						currentPosition + assetWorldOffset + waitAssetWorldOffset * index;
 					waitMarker.SetText("Wait (" + instruction.parameter.ToString() + ")");
 					diagramMarkers.Add(waitMarker);
 				}
@@ -747,8 +747,8 @@ public class Level : MonoBehaviour
 				{
 					DiagramMarker transformMarker = (DiagramMarker)Instantiate(
 						transformDiagramMarker, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity);
-					transformMarker.transform.position = (Vector3)(
-						currentPosition + assetWorldOffset + transformAssetWorldOffset * index);
+					transformMarker.transform.position =
+						currentPosition + assetWorldOffset + transformAssetWorldOffset * index;
 					transformMarker.SetText("{" + instruction.parameter.ToString() + "}");
 					diagramMarkers.Add(transformMarker);
 				}
@@ -763,7 +763,7 @@ public class Level : MonoBehaviour
 					if (updateThisMarker)
 					{
 						PathDiagramMarker pathMarker = (PathDiagramMarker)Instantiate(
-							movePathDiagramMarker, (Vector3)endPosition, Quaternion.identity);
+							movePathDiagramMarker, endPosition, Quaternion.identity);
 						diagramMarkers.Add(pathMarker);
 						pathMarker.oldPosition = currentPosition;
 						pathMarker.CreateSubPathMarkers();

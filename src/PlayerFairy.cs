@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Parameter is a float duration for Wait, a Vector2 target for Move, and an int form for
+/// Parameter is a float duration for Wait, a Vector2 target for Move, and a FairyForm for
 /// Transform; the casts fail if the types differ.
 /// </summary>
 public class FairyInstruction
@@ -366,8 +366,7 @@ public class PlayerFairy : Unit
 				break;
 			
 			case FairyInstructionType.Transform:
-				// Unbox to int first, since the stored value is an int rather than a FairyForm.
-				StartTransformInstruction((FairyForm)(int)instruction.parameter);
+				StartTransformInstruction((FairyForm)instruction.parameter);
 				break;
 			}
 			
